@@ -223,8 +223,9 @@ namespace UnityEngine
 					}
 					continue;
 				}
-				near = Math.Max(near, Math.Min((min[i] - o) / d, (max[i] - o) / d));
-				far = Math.Min(far, Math.Max((min[i] - o) / d, (max[i] - o) / d));
+				float t1 = (min[i] - o) / d, t2 = (max[i] - o) / d;
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
 			}
 			if (near > far)
 			{
