@@ -74,7 +74,7 @@ public class CApplication : MonoBehaviour
 		t.GetComponent<Renderer>().material.mainTexture = texture;
 		t.name = "Picture";
 		
-		b.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		b.transform.localPosition = new Vector3(0.0f, 0.0f, 0.001f);
 		b.transform.localScale = new Vector3(1.0f, 1.0f, 0.01f);
 		b.GetComponent<Renderer>().material = solidMaterial;
 		b.GetComponent<Renderer>().material.color = picture.backgroundColor;
@@ -463,13 +463,13 @@ public class CApplication : MonoBehaviour
 
 	void OnGUI ()
 	{
-		// Holds only the type of the latest GUI event. MouseDown and MouseUp do nothing while it
-		// shows a drag.
+		// Set by a drag, cleared by the MouseUp event that follows Update's release, since layout
+		// and repaint events come every frame. MouseDown and MouseUp do nothing while it is set.
 		if (Event.current.type == EventType.MouseDrag)
 		{ 
 			isDrag = true;
 		}
-		else
+		else if (Event.current.type == EventType.MouseUp)
 		{
 			isDrag = false;
 		}

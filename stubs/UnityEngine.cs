@@ -350,19 +350,22 @@ namespace UnityEngine
 			Application.levelRequested = null;
 		}
 
-		// Start once on each new behaviour, then Update, then OnGUI with this frame's event.
+		// Start once on each new behaviour, then Update, then OnGUI with this frame's event and a repaint.
 		public static void Frame()
 		{
 			EventType type = Input.GetMouseButtonDown(0) ? EventType.MouseDown : Input.GetKeyUp(KeyCode.Mouse0) ? EventType.MouseUp
 				: Input.GetMouseButton(0) && Input.mousePosition != Input.mousePositionBefore ? EventType.MouseDrag : EventType.Repaint;
-			Event.current = new Event { type = type };
 			foreach (MonoBehaviour behaviour in GameObject.All<MonoBehaviour>().Where(b => !b.started))
 			{
 				behaviour.started = true;
 				Call(behaviour, "Start");
 			}
 			GameObject.All<MonoBehaviour>().ForEach(behaviour => Call(behaviour, "Update"));
-			GameObject.All<MonoBehaviour>().ForEach(behaviour => Call(behaviour, "OnGUI"));
+			foreach (EventType each in new[] { type, EventType.Repaint })
+			{
+				Event.current = new Event { type = each };
+				GameObject.All<MonoBehaviour>().ForEach(behaviour => Call(behaviour, "OnGUI"));
+			}
 			Input.EndFrame();
 		}
 
