@@ -210,7 +210,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			Vector3 min = transform.position - transform.lossyScale * 0.5f, max = transform.position + transform.lossyScale * 0.5f;
+			Vector3 centre = transform.position, half = transform.lossyScale * 0.5f, min = centre - half, max = centre + half;
 			float near = 0, far = maxDistance;
 			for (int i = 0; i < 3; i ++)
 			{
