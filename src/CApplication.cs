@@ -60,7 +60,7 @@ public class CApplication : MonoBehaviour
 		
 		float w = 2.7f; // Исходный размер
 		// Height-to-width ratio. A 1024x768 texture gives h = 0.75, so fh = 2.7 * 0.75 = 2.025.
-		float h = (float)texture.height / (float)texture.width;
+		float h = (float)texture.height / texture.width;
 		float fh = w * h;
 		
 		t.transform.parent = tr.transform;
