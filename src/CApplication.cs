@@ -49,8 +49,8 @@ public class CApplication : MonoBehaviour
 	
 	private float CreatePicture(float py, Texture2D texture)
 	{
-		GameObject tr = new GameObject();
-		tr.transform.parent = pictureContainer.transform;
+		GameObject holder = new GameObject();
+		holder.transform.parent = pictureContainer.transform;
 
 		GameObject t = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		GameObject b = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -63,9 +63,9 @@ public class CApplication : MonoBehaviour
 		float h = (float)texture.height / texture.width;
 		float fh = w * h;
 		
-		t.transform.parent = tr.transform;
-		r.transform.parent = tr.transform;
-		b.transform.parent = tr.transform;
+		t.transform.parent = holder.transform;
+		r.transform.parent = holder.transform;
+		b.transform.parent = holder.transform;
 		
 		t.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 		t.transform.localScale = new Vector3(1.0f, 1.0f, 0.01f);
@@ -93,73 +93,73 @@ public class CApplication : MonoBehaviour
 		switch (_change)
 		{
 			case 1:
-				tr.transform.position = new Vector3(-3.1f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(-3.1f, 3.5f, -0.1f);
 				break;
 			case 2:
-				tr.transform.position = new Vector3(-0.02f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(-0.02f, 3.5f, -0.1f);
 				break;
 			case 3:
-				tr.transform.position = new Vector3(3.05f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(3.05f, 3.5f, -0.1f);
 				break;
 			case 4:
-				tr.transform.position = new Vector3(-3.1f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(-3.1f, 0.1f, -0.1f);
 				break;
 			case 5:
-				tr.transform.position = new Vector3(-0.02f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(-0.02f, 0.1f, -0.1f);
 				break;
 			case 6:
-				tr.transform.position = new Vector3(3.05f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(3.05f, 0.1f, -0.1f);
 				break;
 			case 7:
-				tr.transform.position = new Vector3(-3.1f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(-3.1f, -3.4f, -0.1f);
 				break;
 			case 8:
-				tr.transform.position = new Vector3(-.02f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(-.02f, -3.4f, -0.1f);
 				break;
 			case 9:
-				tr.transform.position = new Vector3(3.05f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(3.05f, -3.4f, -0.1f);
 				break;
 			case 10:
-				tr.transform.position = new Vector3(9f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(9f, 3.5f, -0.1f);
 				break;
 			case 11:
-				tr.transform.position = new Vector3(12f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(12f, 3.5f, -0.1f);
 				break;					
 			case 12:
-				tr.transform.position = new Vector3(15f, 3.5f, -0.1f);
+				holder.transform.position = new Vector3(15f, 3.5f, -0.1f);
 				break;
 			case 13:
-				tr.transform.position = new Vector3(9f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(9f, 0.1f, -0.1f);
 				break;
 			case 14:
-				tr.transform.position = new Vector3(12f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(12f, 0.1f, -0.1f);
 				break;			
 			case 15:
-				tr.transform.position = new Vector3(15f, 0.1f, -0.1f);
+				holder.transform.position = new Vector3(15f, 0.1f, -0.1f);
 				break;
 			case 16:
-				tr.transform.position = new Vector3(9f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(9f, -3.4f, -0.1f);
 				break;
 			case 17:
-				tr.transform.position = new Vector3(12f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(12f, -3.4f, -0.1f);
 				break;							
 			case 18:
-				tr.transform.position = new Vector3(15f, -3.4f, -0.1f);
+				holder.transform.position = new Vector3(15f, -3.4f, -0.1f);
 				break;
 			
 		}
 		
 		// The child cubes keep scale 1, so this holder scale sets the visible size. The border at
 		// 1.04 shows as a 4% rim around the picture.
-		tr.transform.localScale = new Vector3(w, fh, 0.1f);
+		holder.transform.localScale = new Vector3(w, fh, 0.1f);
 		
 		pictureRatio.Add(h);
 		// Names start at "Picture-1", matching pictureRatio index + 1 and the names CheckPictures
 		// looks up.
-		tr.name = "Picture-" + pictureRatio.Count;
+		holder.name = "Picture-" + pictureRatio.Count;
 		
 		// The collider sits on the holder, so CheckPictures can hit-test it as "Picture-i".
-		tr.AddComponent<BoxCollider>();
+		holder.AddComponent<BoxCollider>();
 
 		return fh + 0.3f;
 	}
