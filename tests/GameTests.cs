@@ -1,4 +1,4 @@
-// One test a job of shared/jobs.md, each played through the example's scene and commands.
+// Tests of the game, each played through the example's scene and commands.
 using System;
 using System.IO;
 using System.Linq;
@@ -7,12 +7,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
 	readonly CApplication game;
 	readonly CPKPicture picture;
 
-	public JobTests()
+	public GameTests()
 	{
 		Example.BuildScene();
 		game = Example.Game;
