@@ -121,8 +121,8 @@ public class GameTests
 	{
 		Example.Run("click 1000 20");
 		Vector3 pointer = GameObject.Find("Pointer").transform.position;
-		Assert.Equal((1000 / 1024f - 0.5f) * 15.3f, pointer.x, 3);
-		Assert.Equal((20 / 768f - 0.5f) * 11.4f - 0.05f, pointer.y, 3);
+		Assert.Equal((1000f / Screen.width - 0.5f) * 15.3f, pointer.x, 3);
+		Assert.Equal((20f / Screen.height - 0.5f) * 11.4f - 0.05f, pointer.y, 3);
 	}
 
 	[Fact]
